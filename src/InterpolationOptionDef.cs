@@ -99,9 +99,7 @@ namespace LANNOLOR.TriangleMesh.Data
                 InverseDistanceWeightedP = PFSDllWrapper.pfsGetKeywordParam<int>(hSection, "InverseDistanceWeightedP", 1, 1, InverseDistanceWeightedP);
                 BoundaryMethod = PFSDllWrapper.pfsGetKeywordParam<BoundaryMethodEnum>(hSection, "BoundaryMethod", 1, 1, BoundaryMethod);
             }
-            // This lookup searches hTarget directly rather than the INTERPOLATION_OPTION section,
-            // even though Save nests the section there.
-            hSection = PFSDllWrapper.pfsSectionByNameNum(hTarget, "NATURAL_NEIGHBOUR_OPTION", 1);
+            hSection = PFSDllWrapper.pfsSectionByNameNum(hSection, "NATURAL_NEIGHBOUR_OPTION", 1);
             if (hSection != IntPtr.Zero)
             {
                 // Unlike the other keywords, a missing Extrapolate falls back to 0 here, which

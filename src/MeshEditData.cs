@@ -119,11 +119,12 @@ namespace LANNOLOR.TriangleMesh.Data
                 string file_name = PFSDllWrapper.pfsGetKeywordFilename(hSection1, "File_name", 1, 1, "");
                 string projection = PFSDllWrapper.pfsGetKeywordParam<string>(hSection1, "Projection", 1, 1, "");
                 bool displayOption = PFSDllWrapper.pfsGetKeywordParam<bool>(hSection1, "Display", 1, 1, false);
-                // The Encrypted flag is read, but it is never passed on when the file is loaded.
                 bool encrypted = PFSDllWrapper.pfsGetKeywordParam<bool>(hSection1, "Encrypted", 1, 1, false);
                 int xyUnit = PFSDllWrapper.pfsGetKeywordParam<int>(hSection1, "Eum_Unit_XY", 1, 1, 0);
                 int zUnit = PFSDllWrapper.pfsGetKeywordParam<int>(hSection1, "Eum_Unit_Z", 1, 1, 0);
                 ScatterDataFile dataFile = ScatterDataFile.LoadScatterDataFile(file_name, projection, xyUnit, zUnit, displayOption);
+                if (dataFile != null)
+                    dataFile.Encrypted = encrypted;
                 this.ScatterDataFileList.Add(dataFile);
             }
         }

@@ -127,7 +127,7 @@ namespace LANNOLOR.TriangleMesh.Data
             meshFile.X.Max();
             meshFile.Y.Min();
             meshFile.Y.Max();
-           
+            UpdateInternals();
         }
 
 
@@ -218,6 +218,8 @@ namespace LANNOLOR.TriangleMesh.Data
                 this.Nodes.Add(pNode);
             }
             this.NoTriElements += pST.numberoftriangles;
+            if (this.PolygonIndex == null)
+                this.PolygonIndex = new List<int>();
             for (int i = 0; i < pST.numberoftriangles; i++)
             {
                 Triangle pTriangle = new Triangle();
@@ -264,6 +266,8 @@ namespace LANNOLOR.TriangleMesh.Data
                 this.Nodes.Add(pNode);
             }
             this.NoTriElements += pST.numberoftriangles;
+            if (this.PolygonIndex == null)
+                this.PolygonIndex = new List<int>();
             for (int i = 0; i < pST.numberoftriangles; i++)
             {
                 Triangle pTriangle = new Triangle();

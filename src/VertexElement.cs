@@ -40,6 +40,13 @@ namespace LANNOLOR.TriangleMesh.Data
             // vertices.
             return m_pNodes;
         }
+        /// <summary>
+        /// Triangle and Quadrangle give their area; a plain element has none.
+        /// </summary>
+        public virtual double GetArea()
+        {
+            return 0;
+        }
         internal void UpdateDerivedData()
         {
             
