@@ -178,8 +178,8 @@ namespace LANNOLOR.PFS
             if (!File.Exists(fileName))
                 return IntPtr.Zero;
             string text = File.ReadAllText(fileName);
-            PfsFile file = new PfsFile();
-            file.Current = file;
+            IntPtr hFile = pfsCreate();
+            PfsFile file = Get<PfsFile>(hFile);
             int pos = 0;
             while (pos < text.Length)
             {
@@ -191,12 +191,12 @@ namespace LANNOLOR.PFS
                 else if (c == '[')
                 {
                     int end = text.IndexOf(']', pos);
-                    pfsAddSection(HandleOf(file), text.Substring(pos + 1, end - pos - 1).Trim());
+                    pfsAddSection(hFile, text.Substring(pos + 1, end - pos - 1).Trim());
                     pos = end + 1;
                 }
                 else if (string.CompareOrdinal(text, pos, "EndSect", 0, 7) == 0)
                 {
-                    file.Current = file.Current.Parent ?? file;
+                    pfsEndSection(hFile);
                     pos = LineEnd(text, pos);
                 }
                 else if (c == '/' && pos + 1 < text.Length && text[pos + 1] == '/')
@@ -206,12 +206,11 @@ namespace LANNOLOR.PFS
                 else
                 {
                     int eq = text.IndexOf('=', pos);
-                    file.LastKeyword = new Keyword { Name = text.Substring(pos, eq - pos).Trim() };
-                    file.Current.Items.Add(file.LastKeyword);
+                    pfsAddKeyword(hFile, text.Substring(pos, eq - pos).Trim());
                     pos = ReadParams(text, eq + 1, file.LastKeyword);
                 }
             }
-            return HandleOf(file);
+            return hFile;
         }
 
         private static int LineEnd(string text, int pos)
