@@ -110,14 +110,16 @@ namespace LANNOLOR.TriangleMesh.Data
 					PFSDllWrapper.pfsAddKeyword(hFile, "Data", data.MeshPolygonList.InterpolationToString());
 					PFSDllWrapper.pfsEndSection(hFile);
 				}
-				// An exception while writing the triangles is ignored, and the file is still
-				// written.
+				// An exception while writing the triangles is passed on, and no file is written.
 				try
 				{
 					data.MeshTriangles.ToString(hFile);
 				}
 				catch
-				{}
+				{
+					PFSDllWrapper.pfsClose(ref hFile);
+					throw;
+				}
 			}			
 			// Closes MEINTERPOLATION_DATA. Every pfsEndSection must pair with an earlier AddTarget
 			// or AddSection.
@@ -140,7 +142,8 @@ namespace LANNOLOR.TriangleMesh.Data
 			LannolorEngineSimpleLauncher launcher = new LannolorEngineSimpleLauncher(Path.ChangeExtension(input, "input"), EngineExe);
 			output = Path.ChangeExtension(input, "output");
 			
-			triangles.IsInUse = true;
+			// Start runs nothing without the input file, and then no output would release the mesh.
+			triangles.IsInUse = File.Exists(launcher.SetupFilePath);
 			mesh = triangles;
 			
 			launcher.EngineRTInfoCB += new LannolorEngineSimpleLauncher.EngineRTInfoCBDelegate(LogMessageCB);
@@ -223,15 +226,18 @@ namespace LANNOLOR.TriangleMesh.Data
 					}
 				}
 			}
+			catch
+			{
+				// A malformed output, or one that does not fit the mesh, ends the reading; the nodes
+				// read so far keep their new z.
+			}
 			finally
 			{
 				if (hFile != IntPtr.Zero)
 					PFSDllWrapper.pfsClose(ref hFile);
+				// A missing target or section leaves every z unchanged.
+				mesh.IsInUse = false;
 			}
-
-			// If reading throws, this line is skipped and IsInUse stays true. A missing target or
-			// section leaves every z unchanged.
-			mesh.IsInUse = false;
 		}
 	}
 }

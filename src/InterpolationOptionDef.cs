@@ -102,9 +102,7 @@ namespace LANNOLOR.TriangleMesh.Data
             hSection = PFSDllWrapper.pfsSectionByNameNum(hSection, "NATURAL_NEIGHBOUR_OPTION", 1);
             if (hSection != IntPtr.Zero)
             {
-                // Unlike the other keywords, a missing Extrapolate falls back to 0 here, which
-                // turns extrapolation off rather than keeping the current value.
-                NaturalNeighborExtrapolation = Convert.ToBoolean(PFSDllWrapper.pfsGetKeywordParam<int>(hSection, "Extrapolate", 1, 1, 0));
+                NaturalNeighborExtrapolation = Convert.ToBoolean(PFSDllWrapper.pfsGetKeywordParam<int>(hSection, "Extrapolate", 1, 1, Convert.ToInt32(NaturalNeighborExtrapolation)));
                 NaturalNeighborBoundingWindowSize = PFSDllWrapper.pfsGetKeywordParam<double>(hSection, "Bounding_Window_Size", 1, 1, NaturalNeighborBoundingWindowSize);
             }
         }

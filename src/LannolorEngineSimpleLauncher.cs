@@ -144,6 +144,8 @@ namespace LANNOLOR.TriangleMesh.Data
 		private static extern uint SuspendThread(IntPtr hThread);
 		[DllImport("kernel32.dll")]
 		private static extern int ResumeThread(IntPtr hThread);
+		[DllImport("kernel32.dll")]
+		private static extern bool CloseHandle(IntPtr hObject);
 		
 		public LannolorEngineSimpleLauncher(string setupfile, string engine)
 		{
@@ -159,7 +161,7 @@ namespace LANNOLOR.TriangleMesh.Data
 		
 		/// <summary>
 		/// Does nothing if the setup file is missing. A previous process is killed, not soft-ended,
-		/// before the new run starts.
+		/// and its worker finishes before the new run starts.
 		/// </summary>
 		public void Start()
 		{
@@ -168,6 +170,9 @@ namespace LANNOLOR.TriangleMesh.Data
 				if (_EngineProcess != null)
 				{
 					End(false);
+					// The previous worker reports the end of its run before the process is closed.
+					if (_EngineControlthread != Thread.CurrentThread)
+						_EngineControlthread.Join();
 					_EngineProcess.Close();
 				}
                     _EngineControlthread = new Thread(new ThreadStart(EngineRunning));
@@ -209,14 +214,14 @@ namespace LANNOLOR.TriangleMesh.Data
 			}
 		}
 		/// <summary>
-		/// Suspends every engine thread. Calling it again while suspended, or with no live process,
-		/// clears IsEngineSuspend instead of suspending.
+		/// Suspends every engine thread. Calling it again while suspended does nothing; with no live
+		/// process it clears IsEngineSuspend instead of suspending.
 		/// </summary>
 		public void Suspend()
 		{
 			if ((_EngineProcess == null) || (_EngineProcess.HasExited) || IsEngineSuspend)
 			{ 
-				IsEngineSuspend = false;
+				IsEngineSuspend = IsEngineSuspend && !IsEngineExit;
 				return;
 			}
 			
@@ -226,8 +231,9 @@ namespace LANNOLOR.TriangleMesh.Data
 				IntPtr pOpenThread = OpenThread(LannolorEngineSimpleLauncher.ThreadAccess.SUSPEND_RESUME, false, (uint)oT.Id);
 				if (pOpenThread != IntPtr.Zero)
 				{
-					if (LannolorEngineSimpleLauncher.SuspendThread(pOpenThread) < 0)
+					if (LannolorEngineSimpleLauncher.SuspendThread(pOpenThread) == uint.MaxValue)
 						IsEngineSuspend = false;
+					CloseHandle(pOpenThread);
 				}
 			}
 		}
@@ -248,6 +254,7 @@ namespace LANNOLOR.TriangleMesh.Data
 				{
 					if (LannolorEngineSimpleLauncher.ResumeThread(pOpenThread) < 0)
 						IsEngineSuspend = true;
+					CloseHandle(pOpenThread);
 				}
 			}
 		}
@@ -288,7 +295,7 @@ namespace LANNOLOR.TriangleMesh.Data
 					{
 						CreateNoWindow = true,
 						UseShellExecute = false,
-						FileName = sEngExe, 
+						FileName = sEngExeFull, 
 						Arguments = sExtraArg + " \"" + Path.GetFileName(sSetupFile) + "\"",
 						WorkingDirectory = Directory.GetParent(sSetupFile).FullName
                     };

@@ -86,7 +86,7 @@ namespace LANNOLOR.TriangleMesh.Data
             }
             for (int i = 0; i < iTotalPointCount; i++)
             {
-                MeshPoint p = this[i];
+                MeshPoint p = this[Count - iTotalPointCount + i];
                 // The parsed id is not used; order in the string alone decides which point gets
                 // which values.
                 int id = int.Parse(aStrings[i * 6 + 1]);

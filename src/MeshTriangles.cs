@@ -210,6 +210,8 @@ namespace LANNOLOR.TriangleMesh.Data
             // The result arrays are flat. Point i sits at pointlist[2i] and [2i+1], triangle i at
             // trianglelist[3i..3i+2], and edge i at edgelist[2i] and [2i+1].
             TriangulateIOStruct pST = Tesselation.Triangulate(TriangulationOptions.MODE.TRIANGULATION_MODE, poly, lstPoint);
+            // The result numbers its points from 0; they follow the nodes already in the mesh.
+            int nFirstNode = this.Nodes.Count;
             this.NoTriPoints += pST.numberofpoints;
             for (int i = 0; i < pST.numberofpoints; i++ )
             {
@@ -224,9 +226,9 @@ namespace LANNOLOR.TriangleMesh.Data
             {
                 Triangle pTriangle = new Triangle();
                 TriNode[] pNodes = pTriangle.GetRawData();
-                pNodes[0] = this.Nodes[pST.trianglelist[i * 3]];
-                pNodes[1] = Nodes[pST.trianglelist[i * 3 + 1]];
-                pNodes[2] = Nodes[pST.trianglelist[i * 3 + 2]];
+                pNodes[0] = this.Nodes[pST.trianglelist[i * 3] + nFirstNode];
+                pNodes[1] = Nodes[pST.trianglelist[i * 3 + 1] + nFirstNode];
+                pNodes[2] = Nodes[pST.trianglelist[i * 3 + 2] + nFirstNode];
                 PureAddElemt(pTriangle);
                 // The triangle attribute is kept as the polygon this triangle lies in, one entry
                 // per added element.
@@ -235,8 +237,8 @@ namespace LANNOLOR.TriangleMesh.Data
             for (int i = 0; i < pST.numberofedges; i++)
             {
                 MeshTriangleSegment pSegment = new MeshTriangleSegment();
-                pSegment.First = this.Nodes[pST.edgelist[i * 2]];
-                pSegment.Last = this.Nodes[pST.edgelist[i * 2 + 1]];
+                pSegment.First = this.Nodes[pST.edgelist[i * 2] + nFirstNode];
+                pSegment.Last = this.Nodes[pST.edgelist[i * 2 + 1] + nFirstNode];
                 pSegment.ID = pST.edgemarkerlist[i];
                 // Edges from the triangulation are stored as constraint segments, with their
                 // marker as ID.
@@ -258,6 +260,8 @@ namespace LANNOLOR.TriangleMesh.Data
             // Same as the polygon overload, built from point, arc and polygon lists. Triangulation
             // messages come back through msg.
             TriangulateIOStruct pST = Tesselation.Triangulate(TriangulationOptions.MODE.TRIANGULATION_MODE, pointList,arcList,polyList,ref msg);
+            // The result numbers its points from 0; they follow the nodes already in the mesh.
+            int nFirstNode = this.Nodes.Count;
             this.NoTriPoints += pST.numberofpoints;
             for (int i = 0; i < pST.numberofpoints; i++)
             {
@@ -272,17 +276,17 @@ namespace LANNOLOR.TriangleMesh.Data
             {
                 Triangle pTriangle = new Triangle();
                 TriNode[] pNodes = pTriangle.GetRawData();
-                pNodes[0] = this.Nodes[pST.trianglelist[i * 3]];
-                pNodes[1] = Nodes[pST.trianglelist[i * 3 + 1]];
-                pNodes[2] = Nodes[pST.trianglelist[i * 3 + 2]];
+                pNodes[0] = this.Nodes[pST.trianglelist[i * 3] + nFirstNode];
+                pNodes[1] = Nodes[pST.trianglelist[i * 3 + 1] + nFirstNode];
+                pNodes[2] = Nodes[pST.trianglelist[i * 3 + 2] + nFirstNode];
                 PureAddElemt(pTriangle);
                 this.PolygonIndex.Add((int)pST.triangleattributelist[i]);
             }
             for (int i = 0; i < pST.numberofedges; i++)
             {
                 MeshTriangleSegment pSegment = new MeshTriangleSegment();
-                pSegment.First = this.Nodes[pST.edgelist[i * 2]];
-                pSegment.Last = this.Nodes[pST.edgelist[i * 2 + 1]];
+                pSegment.First = this.Nodes[pST.edgelist[i * 2] + nFirstNode];
+                pSegment.Last = this.Nodes[pST.edgelist[i * 2 + 1] + nFirstNode];
                 pSegment.ID = pST.edgemarkerlist[i];
                 this.EdgeConstraint.Add(pSegment);
             }

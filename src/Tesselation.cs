@@ -69,15 +69,15 @@ namespace LANNOLOR.TriangleMesh.Data
                 int count = poly.verticies.Count + 1;
 
                 //push back the first node
-                In.pointlist[2 * index] = (float)poly.first.x;
-                In.pointlist[2 * index + 1] = (float)poly.first.y;
+                In.pointlist[2 * index] = poly.first.x;
+                In.pointlist[2 * index + 1] = poly.first.y;
                 In.pointattributelist[index] = 0;
                 In.pointmarkerlist[index] = poly.first.a;
 
                 In.segmentlist[index * 2] = index;
                 // The first node links to the next point; with no inner vertices this points at
-                // the following arc's first point.
-                In.segmentlist[index * 2 + 1] = point_number + 1;
+                // the following arc's first point, and the last arc's at the first arc's.
+                In.segmentlist[index * 2 + 1] = (point_number + 1) % In.numberofpoints;
 
                 index++;
 
@@ -162,7 +162,7 @@ namespace LANNOLOR.TriangleMesh.Data
                 In.pointmarkerlist[index] = thisarc.first.a;
 
                 In.segmentlist[2 * index] = index;
-                In.segmentlist[index * 2 + 1] = pointnumber + 1;
+                In.segmentlist[index * 2 + 1] = (pointnumber + 1) % In.numberofpoints;
 
                 index++;
 

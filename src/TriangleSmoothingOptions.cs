@@ -60,10 +60,9 @@ namespace LANNOLOR.TriangleMesh.Data
             if (hSect != IntPtr.Zero)
             {
                 this.Iterations = PFSDllWrapper.pfsGetKeywordParam<int>(hSect, "Iterations", 1, 1, this.Iterations);
-                // A missing keyword reads as 0, i.e. false, not the constructor's default;
-                // ArcNodesFixed thus turns false when absent even though it defaults to true.
-                this.ConstrainedSmoothing = Convert.ToBoolean(PFSDllWrapper.pfsGetKeywordParam<int>(hSect, "ConstrainedSmoothing", 1, 1,0));
-                this.ArcNodesFixed = Convert.ToBoolean(PFSDllWrapper.pfsGetKeywordParam<int>(hSect, "ArcNodesFixed", 1, 1,0));               
+                // A missing keyword keeps the current value.
+                this.ConstrainedSmoothing = Convert.ToBoolean(PFSDllWrapper.pfsGetKeywordParam<int>(hSect, "ConstrainedSmoothing", 1, 1, Convert.ToInt32(this.ConstrainedSmoothing)));
+                this.ArcNodesFixed = Convert.ToBoolean(PFSDllWrapper.pfsGetKeywordParam<int>(hSect, "ArcNodesFixed", 1, 1, Convert.ToInt32(this.ArcNodesFixed)));               
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 
 using LANNOLOR.PFS;
 
@@ -125,15 +126,15 @@ namespace LANNOLOR.TriangleMesh.Data
             switch (mode)
             {
                 case MODE.TRIANGULATION_MODE:
-                    strSwitches = string.Format("pzAaenq{0:F}a{1:F9}VS{2:D}", 
+                    strSwitches = string.Format(CultureInfo.InvariantCulture, "pzAaenq{0:F}a{1:F9}VS{2:D}", 
                                     MinimumAngle, MaximumTriangleArea, MaxNumElements);
                     break;
                 case MODE.TRIANGULATIONNOSTEINER_MODE:
-                    strSwitches = string.Format("pzAaenYq{0:F}a{1:F9}VS{2:D}", 
+                    strSwitches = string.Format(CultureInfo.InvariantCulture, "pzAaenYq{0:F}a{1:F9}VS{2:D}", 
                                     MinimumAngle, MaximumTriangleArea, MaxNumElements);
                     break;
                 case MODE.TRIANGULATIONNOINNERSTEINER_MODE:
-                    strSwitches = string.Format("pzAaenYYq{0:F}a{1:F9}VS{2:D}", 
+                    strSwitches = string.Format(CultureInfo.InvariantCulture, "pzAaenYYq{0:F}a{1:F9}VS{2:D}", 
                                     MinimumAngle, MaximumTriangleArea, MaxNumElements);
                     break;
                 case MODE.TRIANGULATIONWITHOUTSTEINER_MODE:
@@ -144,13 +145,13 @@ namespace LANNOLOR.TriangleMesh.Data
                 case MODE.REFINE_MODE:
                     // Refinement modes use no area value, so MaximumTriangleArea has no effect on
                     // them.
-                    strSwitches = string.Format("pzdAenq{0:F}fraVS{1:D}", MinimumAngle, MaxNumElements);
+                    strSwitches = string.Format(CultureInfo.InvariantCulture, "pzdAenq{0:F}fraVS{1:D}", MinimumAngle, MaxNumElements);
                     break;
                 case MODE.REFINENOSTEINER_MODE:
-                    strSwitches = string.Format("YpzdAenq{0:F}fraVS{1:D}", MinimumAngle, MaxNumElements);
+                    strSwitches = string.Format(CultureInfo.InvariantCulture, "YpzdAenq{0:F}fraVS{1:D}", MinimumAngle, MaxNumElements);
                     break;
                 case MODE.REFINENOINNERSTEINER_MODE:
-                    strSwitches = string.Format("pzdAenqYY{0:F}fraVS{1:D}", MinimumAngle, MaxNumElements);
+                    strSwitches = string.Format(CultureInfo.InvariantCulture, "pzdAenqYY{0:F}fraVS{1:D}", MinimumAngle, MaxNumElements);
                     break;
 
                 case MODE.TEST_MODE:
@@ -181,15 +182,15 @@ namespace LANNOLOR.TriangleMesh.Data
                 switch (mode)
                 {
                     case MODE.TRIANGULATION_MODE:
-                        strSwitches = string.Format("pzAaenq{0:F}a{1:F9}VS{2:D}",
+                        strSwitches = string.Format(CultureInfo.InvariantCulture, "pzAaenq{0:F}a{1:F9}VS{2:D}",
                                         this.MinimumAngle, this.MaximumTriangleArea, this.MaxNumElements);
                         break;
                     case MODE.TRIANGULATIONNOSTEINER_MODE:
-                        strSwitches = string.Format("pzAaenYq{0:F}a{1:F9}VS{2:D}",
+                        strSwitches = string.Format(CultureInfo.InvariantCulture, "pzAaenYq{0:F}a{1:F9}VS{2:D}",
                                         this.MinimumAngle, this.MaximumTriangleArea, this.MaxNumElements);
                         break;
                     case MODE.TRIANGULATIONNOINNERSTEINER_MODE:
-                        strSwitches = string.Format("pzAaenYYq{0:F}a{1:F9}VS{2:D}",
+                        strSwitches = string.Format(CultureInfo.InvariantCulture, "pzAaenYYq{0:F}a{1:F9}VS{2:D}",
                                         this.MinimumAngle, this.MaximumTriangleArea, this.MaxNumElements);
                         break;
                     case MODE.TRIANGULATIONWITHOUTSTEINER_MODE:
@@ -197,13 +198,13 @@ namespace LANNOLOR.TriangleMesh.Data
                         break;
 
                     case MODE.REFINE_MODE:
-                        strSwitches = string.Format("pzdAenq{0:F}fraVS{1:D}", this.MinimumAngle, this.MaxNumElements);
+                        strSwitches = string.Format(CultureInfo.InvariantCulture, "pzdAenq{0:F}fraVS{1:D}", this.MinimumAngle, this.MaxNumElements);
                         break;
                     case MODE.REFINENOSTEINER_MODE:
-                        strSwitches = string.Format("YpzdAenq{0:F}fraVS{1:D}", this.MinimumAngle, this.MaxNumElements);
+                        strSwitches = string.Format(CultureInfo.InvariantCulture, "YpzdAenq{0:F}fraVS{1:D}", this.MinimumAngle, this.MaxNumElements);
                         break;
                     case MODE.REFINENOINNERSTEINER_MODE:
-                        strSwitches = string.Format("pzdAenqYY{0:F}fraVS{1:D}", this.MinimumAngle, this.MaxNumElements);
+                        strSwitches = string.Format(CultureInfo.InvariantCulture, "pzdAenqYY{0:F}fraVS{1:D}", this.MinimumAngle, this.MaxNumElements);
                         break;
 
                     case MODE.TEST_MODE:

@@ -25,6 +25,8 @@ namespace LANNOLOR.TriangleMesh.Data.Tests
             var data = MeshedSquare(folder);
             var mesh = data.MeshTriangles;
             Interpolation.WriteInputFile(Path.Combine(folder, "square.input"), data);
+            // The program may run from any folder; the engine is found in the installation's bin.
+            Directory.SetCurrentDirectory(folder);
             Interpolation.InterpolateMesh(Path.Combine(folder, "square.mesh"), mesh);
             var until = DateTime.Now.AddSeconds(30);
             while (mesh.IsInUse && DateTime.Now < until)
@@ -37,6 +39,13 @@ namespace LANNOLOR.TriangleMesh.Data.Tests
                 Assert.Equal(z, mesh.Nodes.Single(n => n.x == x && n.y == y).z);
             Assert.All(mesh.Nodes, n => Assert.InRange(n.z, 1, 4));
             Assert.Contains(mesh.Nodes, n => n.z > 1 && n.z < 4);
+
+            // The output holds more nodes than an empty mesh: the mesh is released all the same.
+            var empty = new MeshTriangles();
+            Interpolation.InterpolateMesh(Path.Combine(folder, "square.mesh"), empty);
+            Assert.True(SpinWait.SpinUntil(() => !empty.IsInUse, 30000));
+            Interpolation.InterpolateMesh(Path.Combine(folder, "unwritten.mesh"), empty);
+            Assert.False(empty.IsInUse);
         }
 
         [Fact]

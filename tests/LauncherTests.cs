@@ -21,7 +21,7 @@ namespace LANNOLOR.TriangleMesh.Data.Tests
             {
                 File.WriteAllText(Path.Combine(Folder, "engine.sh"), "b=\"${1%.*}\"\n" + script);
                 File.WriteAllText(Path.Combine(Folder, "setup.input"), "");
-                Launcher = new LannolorEngineSimpleLauncher(Path.Combine(Folder, "setup.input"), "sh") { UpdateFrequencyMilliSeconds = 50 };
+                Launcher = new LannolorEngineSimpleLauncher(Path.Combine(Folder, "setup.input"), "/bin/sh") { UpdateFrequencyMilliSeconds = 50 };
                 Launcher.ExtraArguments.Add("engine.sh");
                 Launcher.EngineRTInfoCB += (type, lines) => { foreach (var l in lines) Events.Enqueue(type + ":" + l); };
                 Launcher.EngineStatusCB += type =>
@@ -69,12 +69,25 @@ namespace LANNOLOR.TriangleMesh.Data.Tests
         }
 
         [Fact]
+        public void StartAgainEndsTheRunningEngineAndStartsANewOne()
+        {
+            var run = new ScriptRun("echo run >> \"$b.log\"\nsleep 30\n");
+            run.Launcher.Start();
+            Assert.True(SpinWait.SpinUntil(() => run.Events.Count(e => e == "SimStart") == 2, 10000));
+            Assert.Equal(new[] { "SimStart", "SimEnd", "SimStart" }, run.Events.Where(e => e.StartsWith("Sim")));
+            Assert.False(run.Launcher.IsEngineExit);
+            run.Launcher.End(false);
+            Assert.True(SpinWait.SpinUntil(() => run.Events.Count(e => e == "SimEnd") == 2, 10000));
+        }
+
+        [Fact]
         public void SuspendStopsTheEngineUntilResume()
         {
             var run = new ScriptRun("while [ ! -f \"$b._kill_\" ]; do echo tick >> \"$b.log\"; sleep 0.05; done\n");
             run.Launcher.PrcPriority = 2;
             Assert.Equal(2, run.Launcher.PrcPriority);
             Thread.Sleep(300);
+            run.Launcher.Suspend();
             run.Launcher.Suspend();
             Assert.False(run.Launcher.IsEngineRunning);
             Thread.Sleep(300);

@@ -1,3 +1,4 @@
+using System.Globalization;
 using LANNOLOR.TriangleMesh.Data;
 using Xunit;
 
@@ -25,9 +26,9 @@ namespace LANNOLOR.TriangleMesh.Data.Tests
             Assert.NotEmpty(mesh.EdgeConstraint);
 
             var withIsland = Domain.AddPolygon(data, "WithIsland", 1, 1, square.ArcList[0], Domain.AddSquare(data, 3, 3, 4));
-            var islandMesh = new MeshTriangles();
-            islandMesh.FromTriangulateIOStruct(withIsland, new List<MeshPoint> { new MeshPoint { x = 5, y = 5 } });
-            Assert.Equal(84, Area(islandMesh), 6);
+            // Added to the same mesh, the new elements use their own nodes.
+            mesh.FromTriangulateIOStruct(withIsland, new List<MeshPoint> { new MeshPoint { x = 5, y = 5 } });
+            Assert.Equal(100 + 84, Area(mesh), 6);
         }
 
         [Fact]
@@ -52,6 +53,28 @@ namespace LANNOLOR.TriangleMesh.Data.Tests
         }
 
         [Fact]
+        public void StraightArcsAtMapCoordinatesCloseOnTheFirstPoint()
+        {
+            var data = new MeshEditData();
+            foreach (var (x, y) in new[] { (0.0, 0.0), (10.0, 0.0), (10.0, 10.0), (0.0, 10.0) })
+                data.MeshPointList.Add(new MeshPoint { x = 500000.1 + x, y = 6200000.1 + y, a = 1 });
+            for (int i = 0; i < 4; i++)
+                data.MeshArcList.Add(new MeshArc { first = data.MeshPointList[i], last = data.MeshPointList[(i + 1) % 4], a = 1 });
+            var polygon = Domain.AddPolygon(data, "Map", 500005, 6200005, data.MeshArcList.ToArray());
+            Tesselation.SetParameters(26, 5, 10000);
+            var mesh = new MeshTriangles();
+            mesh.FromTriangulateIOStruct(polygon, new List<MeshPoint>());
+            string msg = "";
+            data.MeshTriangles.FromTriangulateIOStruct(data.MeshPointList, data.MeshArcList, data.MeshPolygonList, ref msg);
+
+            foreach (var m in new[] { mesh, data.MeshTriangles })
+            {
+                Assert.Equal(100, Area(m), 6);
+                Assert.All(data.MeshPointList, p => Assert.Contains(m.Nodes, n => n.x == p.x && n.y == p.y));
+            }
+        }
+
+        [Fact]
         public void EmptyPointListReturnsTheErrorAndNoMesh()
         {
             var data = new MeshEditData();
@@ -71,6 +94,18 @@ namespace LANNOLOR.TriangleMesh.Data.Tests
             options.UseCommandLine = false;
             Assert.Equal("", options.Switches((TriangulationOptions.MODE)99));
             Assert.Equal("", TriangulationOptions.Switches((TriangulationOptions.MODE)99, 26, 50, 10000));
+
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal("pzAaenq26.50a0.500000000VS100", TriangulationOptions.Switches(TriangulationOptions.MODE.TRIANGULATION_MODE, 26.5f, 0.5, 100));
+                Assert.Equal("pzAaenq26.00a100.000000000VS100000", options.Switches(TriangulationOptions.MODE.TRIANGULATION_MODE));
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
         }
     }
 }

@@ -19,3 +19,9 @@ int ResumeThread(intptr_t thread)
 {
     return kill((pid_t)thread, SIGCONT) == 0 ? 0 : -1;
 }
+
+/* The handle is the thread id, so there is nothing to release. */
+int CloseHandle(intptr_t handle)
+{
+    return 1;
+}
