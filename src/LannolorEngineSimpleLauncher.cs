@@ -267,7 +267,7 @@ namespace LANNOLOR.TriangleMesh.Data
 		{
 			_EngineProcess = null;
 			FileMonitor oLogFile = null;
-			FileMonitor oProgreFile = null;
+			FileMonitor oProgressFile = null;
 			try
 			{
 				string sSetupFile = SetupFilePath;
@@ -324,7 +324,7 @@ namespace LANNOLOR.TriangleMesh.Data
 				string[] rslt = new string[0];
 
 				oLogFile = new FileMonitor(Path.ChangeExtension(sSetupFile, ".log"));
-				oProgreFile = new FileMonitor(Path.ChangeExtension(sSetupFile, "._spi_"));
+				oProgressFile = new FileMonitor(Path.ChangeExtension(sSetupFile, "._spi_"));
 
 				// Polls for new text every UpdateFrequencyMilliSeconds (300 by default) until the
 				// engine exits.
@@ -335,7 +335,7 @@ namespace LANNOLOR.TriangleMesh.Data
                         if (EngineRTInfoCB != null)
                             EngineRTInfoCB(EngineRTInfoType.LogUpdate, rslt);
 					
-					rslt = oProgreFile.ReadFile();
+					rslt = oProgressFile.ReadFile();
 					if (rslt.Length > 0)
                         if (EngineRTInfoCB != null)
                             EngineRTInfoCB(EngineRTInfoType.ProgreUpdate, rslt);
@@ -348,7 +348,7 @@ namespace LANNOLOR.TriangleMesh.Data
                     if (EngineRTInfoCB != null)
                         EngineRTInfoCB(EngineRTInfoType.LogUpdate, rslt);
 				
-				rslt = oProgreFile.ReadFile();
+				rslt = oProgressFile.ReadFile();
 				if (rslt.Length > 0)
                     if (EngineRTInfoCB != null)
                         EngineRTInfoCB(EngineRTInfoType.ProgreUpdate, rslt);
@@ -372,10 +372,10 @@ namespace LANNOLOR.TriangleMesh.Data
 			{
 			    //These two statements are ESSENTIAL. It releases the handle on the file(s). 
 				//The engine cannot write to the file if they are still opened from here.
-				if (oLogFile != null && oProgreFile != null)
+				if (oLogFile != null && oProgressFile != null)
 				{
 					oLogFile.CloseFile();
-					oProgreFile.CloseFile();
+					oProgressFile.CloseFile();
 					ProcessID = -1;
 				}
 			}

@@ -42,12 +42,12 @@ namespace LANNOLOR.TriangleMesh.Data
         /// <param name="middle"></param>
         public MeshTriangleSegment(TriNode n1, TriNode n2, TriNode middle)
         {
-            _Initlize(n1, n2, middle);
+            Initialize(n1, n2, middle);
         }
         /// <summary>
         /// 初始化
         /// </summary>
-        private void _Initlize(TriNode n1, TriNode n2, TriNode middle)
+        private void Initialize(TriNode n1, TriNode n2, TriNode middle)
         {
             // Endpoints are stored in ascending node order, so the same edge given either way
             // round compares equal.

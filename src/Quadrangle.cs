@@ -32,12 +32,12 @@ namespace LANNOLOR.TriangleMesh.Data
         { 
             // Shoelace formula for nodes taken in order 0-1-2-3; it is exact only when the nodes
             // run round the outline without crossing. A 2 by 3 rectangle gives 6.
-            double dblTriangleArea = 0.5 * (m_pNodes[0].x * (m_pNodes[1].y - m_pNodes[3].y) 
+            double dblQuadrangleArea = 0.5 * (m_pNodes[0].x * (m_pNodes[1].y - m_pNodes[3].y) 
                                           + m_pNodes[1].x * (m_pNodes[2].y - m_pNodes[0].y) 
                                           + m_pNodes[2].x * (m_pNodes[3].y - m_pNodes[1].y) 
                                           + m_pNodes[3].x * (m_pNodes[0].y - m_pNodes[2].y));
 
-            return Convert.ToDouble(Math.Abs(dblTriangleArea));
+            return Convert.ToDouble(Math.Abs(dblQuadrangleArea));
         }
 
         public Quadrangle() 

@@ -41,7 +41,7 @@ namespace LANNOLOR.TriangleMesh.Data
             // Each arc contributes its inner vertices plus its first node; its end node is not
             // added separately, as the closing segment reuses the arc's first point. Two arcs with
             // 3 and 4 inner vertices give 9 points.
-            int point_number = Enumerable.Sum(polyBnds.ArcList, poly => poly.verticies.Count + 1);
+            int point_number = Enumerable.Sum(polyBnds.ArcList, arc => arc.verticies.Count + 1);
             int index = 0;
             In.numberofpoints = point_number;
             In.pointlist = new double[In.numberofpoints * 2];
@@ -65,14 +65,14 @@ namespace LANNOLOR.TriangleMesh.Data
             point_number = 0;
             for (int i=0; i<polyBnds.ArcList.Count; i++)
             {
-                MeshArc poly = polyBnds.ArcList[i];
-                int count = poly.verticies.Count + 1;
+                MeshArc arc = polyBnds.ArcList[i];
+                int count = arc.verticies.Count + 1;
 
                 //push back the first node
-                In.pointlist[2 * index] = poly.first.x;
-                In.pointlist[2 * index + 1] = poly.first.y;
+                In.pointlist[2 * index] = arc.first.x;
+                In.pointlist[2 * index + 1] = arc.first.y;
                 In.pointattributelist[index] = 0;
-                In.pointmarkerlist[index] = poly.first.a;
+                In.pointmarkerlist[index] = arc.first.a;
 
                 In.segmentlist[index * 2] = index;
                 // The first node links to the next point; with no inner vertices this points at
@@ -82,12 +82,12 @@ namespace LANNOLOR.TriangleMesh.Data
                 index++;
 
                 //inner nodes
-                for (int j = 0; j < poly.verticies.Count; j++)
+                for (int j = 0; j < arc.verticies.Count; j++)
                 {
-                    In.pointlist[index * 2] = Convert.ToDouble(poly.verticies[j].x);
-                    In.pointlist[index * 2 + 1] = Convert.ToDouble(poly.verticies[j].y);
+                    In.pointlist[index * 2] = Convert.ToDouble(arc.verticies[j].x);
+                    In.pointlist[index * 2 + 1] = Convert.ToDouble(arc.verticies[j].y);
                     In.pointattributelist[index] = 0;
-                    In.pointmarkerlist[index] = poly.verticies[j].a;
+                    In.pointmarkerlist[index] = arc.verticies[j].a;
 
                     In.segmentlist[index * 2] = index;
                     // The modulo closes the loop: the last inner vertex links back to the arc's
