@@ -37,9 +37,9 @@ namespace LANNOLOR.TriangleMesh.Data
             if (m_interpolationType == 2) iOptionDef.Method = InterpolationOptionDef.InterpolationMethodEnum.IDW_INTERPOLATION;
 
 			iOptionDef.SetTruncate(true, -1e33f, 1e33f);
-			iOptionDef.SetCopyValue(m_nSetValues != 0, (float)m_maxDistance);
-			iOptionDef.Extrapolate = (float)m_extrapolationValue;
-			iOptionDef.SetNaturalNeighborOptions(m_nExtrapolateBeyondConvexHull==1, (float)m_boundingWindowSize);
+			iOptionDef.SetCopyValue(m_nSetValues != 0, m_maxDistance);
+			iOptionDef.Extrapolate = m_extrapolationValue;
+			iOptionDef.SetNaturalNeighborOptions(m_nExtrapolateBeyondConvexHull==1, m_boundingWindowSize);
 
 			iOptionDef.BoundaryMethod = InterpolationOptionDef.BoundaryMethodEnum.BELONG_TRIANGLE;
             if (m_nBoundaryInterpolationType == 1) iOptionDef.BoundaryMethod = InterpolationOptionDef.BoundaryMethodEnum.BELONG_QUADRANGLE;
@@ -207,9 +207,7 @@ namespace LANNOLOR.TriangleMesh.Data
 							}
 							i++;
 							float dZ = 0;
-							NumberStyles style = NumberStyles.Any;
-							var culture = CultureInfo.InvariantCulture;
-							bool bSuc = float.TryParse(strData[j], style, culture, out dZ);
+							bool bSuc = float.TryParse(strData[j], NumberStyles.Any, CultureInfo.InvariantCulture, out dZ);
 							j++;
 							// On a failed parse TryParse leaves dZ at 0, so z and ZValues both
 							// receive 0.

@@ -274,10 +274,9 @@ namespace LANNOLOR.TriangleMesh.Data
 				//Create the process
 				if (ProcessID == -1)
 				{
-					string sEngExe = Engine;
 					string sRoot = LANNOLORConfigFiles.GetInstallationRoot();
 					string sBin = Path.Combine(sRoot, "bin");
-					string sEngExeFull = Path.Combine(sBin, sEngExe);
+					string sEngExeFull = Path.Combine(sBin, Engine);
 		
 					// Each argument is followed by a space, so ["-a","-b"] gives "-a -b " before
 					// the quoted file name.
@@ -384,8 +383,7 @@ namespace LANNOLOR.TriangleMesh.Data
 			{
 				// Runs after normal completion or an early return, so each run removes its
 				// progress file.
-				string sKeywordFile	= SetupFilePath;
-				File.Delete(Path.ChangeExtension(sKeywordFile, "._spi_"));
+				File.Delete(Path.ChangeExtension(SetupFilePath, "._spi_"));
 			}
 			catch
 			{}

@@ -67,8 +67,7 @@ namespace LANNOLOR.TriangleMesh.Data
             meshFile.Read (fileName);
             foreach (var z in meshFile.Z)
             {
-                float zz = (float)z;
-                this.ZValues.Add(zz);
+                this.ZValues.Add((float)z);
             }
             List<MeshNode> lstNodes = new List<MeshNode>();
             // NoTriPoints and NoTriElements take the file counts, including elements skipped
@@ -86,7 +85,7 @@ namespace LANNOLOR.TriangleMesh.Data
             this.PolygonIndex = new List<int>();
             for (int i = 0; i < meshFile.ElementTable.Count(); i++)
             {
-                VertexElement pElement = new VertexElement();
+                VertexElement pElement;
 
                 int nVertexCount = meshFile.ElementTable[i].Count();
                 if (nVertexCount ==3)
@@ -111,10 +110,6 @@ namespace LANNOLOR.TriangleMesh.Data
                     vertexNodes[k] = Nodes[meshFile.ElementTable[i][k]-1];
 
                 }
-                List<TriNode> vertexNodesList = vertexNodes.ToList();
-
-                vertexNodesList.FindAll(p => p != null);
-                
                 PureAddElemt(pElement);
                 // Every loaded element belongs to polygon 0. Adding one entry per kept element
                 // keeps PolygonIndex aligned with Elements.
@@ -215,7 +210,7 @@ namespace LANNOLOR.TriangleMesh.Data
             this.NoTriPoints += pST.numberofpoints;
             for (int i = 0; i < pST.numberofpoints; i++ )
             {
-                MeshNode pNode = new MeshNode(Convert.ToDouble(pST.pointlist[i * 2]), Convert.ToDouble(pST.pointlist[i * 2 + 1]), 
+                MeshNode pNode = new MeshNode(pST.pointlist[i * 2], pST.pointlist[i * 2 + 1], 
                     (float)pST.pointattributelist[i], pST.pointmarkerlist[i]);
                 this.Nodes.Add(pNode);
             }
@@ -265,7 +260,7 @@ namespace LANNOLOR.TriangleMesh.Data
             this.NoTriPoints += pST.numberofpoints;
             for (int i = 0; i < pST.numberofpoints; i++)
             {
-                MeshNode pNode = new MeshNode(Convert.ToDouble(pST.pointlist[i * 2]), Convert.ToDouble(pST.pointlist[i * 2 + 1]),
+                MeshNode pNode = new MeshNode(pST.pointlist[i * 2], pST.pointlist[i * 2 + 1],
                     (float)pST.pointattributelist[i], pST.pointmarkerlist[i]);
                 this.Nodes.Add(pNode);
             }
@@ -453,8 +448,7 @@ namespace LANNOLOR.TriangleMesh.Data
             {
                 return -1;
             }
-            bool bHasPolygon = true;
-            bHasPolygon = (!lstPolygonIndex.Contains(-1));
+            bool bHasPolygon = !lstPolygonIndex.Contains(-1);
             if (bHasPolygon)
             {
                 this.SetEnclosingPolygon(lstPolygonIndex);
@@ -668,7 +662,7 @@ namespace LANNOLOR.TriangleMesh.Data
                 m_dZmin = Math.Min(m_dZmin, dZ);
             }
             // HasZValues is false when every node has the same z.
-            m_bHasZValues = ((m_dZmin != m_dZmax) ? true : false);
+            m_bHasZValues = m_dZmin != m_dZmax;
 
             m_fMinArea = double.MaxValue;
             m_fMaxArea = double.MinValue;
@@ -766,8 +760,8 @@ namespace LANNOLOR.TriangleMesh.Data
                 for (int i = 0; i <= nx; i++)
                 {
                     // The modulo tests are true only on the grid's first and last row or column.
-                    bool jEquaNy = ((j % ny == 0) ? true : false);
-                    bool iEquaNx = (((i % nx) == 0 ? true : false));
+                    bool jEquaNy = j % ny == 0;
+                    bool iEquaNx = i % nx == 0;
                     if (!iEquaNx && !jEquaNy)
                     {
                         // An interior node takes the mean of the four cells around it.

@@ -37,7 +37,7 @@ namespace LANNOLOR.TriangleMesh.Data
                                           + m_pNodes[2].x * (m_pNodes[3].y - m_pNodes[1].y) 
                                           + m_pNodes[3].x * (m_pNodes[0].y - m_pNodes[2].y));
 
-            return Convert.ToDouble(Math.Abs(dblQuadrangleArea));
+            return Math.Abs(dblQuadrangleArea);
         }
 
         public Quadrangle() 

@@ -84,8 +84,8 @@ namespace LANNOLOR.TriangleMesh.Data
                 //inner nodes
                 for (int j = 0; j < arc.verticies.Count; j++)
                 {
-                    In.pointlist[index * 2] = Convert.ToDouble(arc.verticies[j].x);
-                    In.pointlist[index * 2 + 1] = Convert.ToDouble(arc.verticies[j].y);
+                    In.pointlist[index * 2] = arc.verticies[j].x;
+                    In.pointlist[index * 2 + 1] = arc.verticies[j].y;
                     In.pointattributelist[index] = 0;
                     In.pointmarkerlist[index] = arc.verticies[j].a;
 
@@ -109,8 +109,8 @@ namespace LANNOLOR.TriangleMesh.Data
 
                 for (int i = 0; i < In.numberofholes; i++)
                 {
-                    In.holelist[i * 2] = Convert.ToDouble(holes[i].x);
-                    In.holelist[i * 2 + 1] = Convert.ToDouble(holes[i].y);
+                    In.holelist[i * 2] = holes[i].x;
+                    In.holelist[i * 2 + 1] = holes[i].y;
                 }
             }
 
@@ -169,8 +169,8 @@ namespace LANNOLOR.TriangleMesh.Data
                 //inner nodes
                 for (int j = 0; j < thisarc.verticies.Count; j++)
                 {
-                    In.pointlist[index * 2] = Convert.ToDouble(thisarc.verticies[j].x);
-                    In.pointlist[index * 2 + 1] = Convert.ToDouble(thisarc.verticies[j].y);
+                    In.pointlist[index * 2] = thisarc.verticies[j].x;
+                    In.pointlist[index * 2 + 1] = thisarc.verticies[j].y;
                     In.pointattributelist[index] = 0;
                     In.pointmarkerlist[index] = thisarc.verticies[j].a;
 
@@ -193,8 +193,8 @@ namespace LANNOLOR.TriangleMesh.Data
 
                 for (int i = 0; i < holes.Count; i++)
                 {
-                    In.holelist[i * 2] = Convert.ToDouble(holes[i].x);
-                    In.holelist[i * 2 + 1] = Convert.ToDouble(holes[i].y);
+                    In.holelist[i * 2] = holes[i].x;
+                    In.holelist[i * 2 + 1] = holes[i].y;
                 }
             }
 

@@ -37,7 +37,7 @@ namespace LANNOLOR.TriangleMesh.Data
                                           + m_pNodes[1].x * (m_pNodes[2].y - m_pNodes[0].y)
                                           + m_pNodes[2].x * (m_pNodes[0].y - m_pNodes[1].y));
 
-            return Convert.ToDouble(Math.Abs(dblTriangleArea));
+            return Math.Abs(dblTriangleArea);
         }
 
         public Triangle() 
