@@ -308,11 +308,11 @@ namespace LANNOLOR.TriangleMesh.Data
             int nNodeCount = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Node_Count", 1, 1, 0);
             // Records are split over numbered keywords of at most this many records each. The
             // default matches the limit used when writing.
-            int nMaxNodeCount = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Max_Node_Count", 1, 1, 500000);
+            int nMaxNodeCount = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Max_Node_Count", 1, 1, MaxNNodesInFile);
             int nElementCount = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Element_Count", 1, 1, 0);
-            int nMaxElementCount = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Max_Element_Count", 1, 1, 500000);
+            int nMaxElementCount = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Max_Element_Count", 1, 1, MaxNElementsInFile);
             int nSegmentCount = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Segment_Count", 1, 1, 0);
-            int nMaxSegmentCount = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Max_Segment_Count", 1, 1, 500000);
+            int nMaxSegmentCount = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Max_Segment_Count", 1, 1, MaxNSegmentsInFile);
             NoTriPoints = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Tri_Point_Count", 1, 1, 0);
             NoTriElements = PFSDllWrapper.pfsGetKeywordParam<int>(hTarget, "Tri_Element_Count", 1, 1, 0);
             string strNodeList = string.Empty;
